@@ -283,8 +283,6 @@ namespace TELTATRO.AppKit
 
         private string mHelpSystemCSHID;
 
-        private bool mPreviewMode;
-
         private ExecContext mExecContext = new ExecContext();
 
         private UserAlerts mUA;
@@ -307,15 +305,14 @@ namespace TELTATRO.AppKit
             }
         }
 
+        /// <summary>
+        /// The stand-in host never shows a dialog as a preview.
+        /// </summary>
         public bool PreviewMode
         {
             get
             {
-                return mPreviewMode;
-            }
-            set
-            {
-                mPreviewMode = value;
+                return false;
             }
         }
 

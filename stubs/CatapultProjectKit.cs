@@ -84,7 +84,7 @@ namespace TELTATRO.CatapultProjectKit
         public const string Extensions = "h;inc;bas;properties";
 
         // Per extension: the pattern of a symbol's line, and its written form.
-        private static readonly Dictionary<string, string[]> Formats = new Dictionary<string, string[]>
+        private static readonly Dictionary<string, string[]> mFormats = new Dictionary<string, string[]>
         {
             { "h", new string[] { @"^\s*#define\s+(\w+)\s+(.*?)\s*$", "#define {0} {1}" } },
             { "bas", new string[] { @"^\s*Public\s+Const\s+(\w+)\s*=\s*(.*?)\s*$", "Public Const {0} = {1}" } },
@@ -99,7 +99,7 @@ namespace TELTATRO.CatapultProjectKit
         /// </summary>
         public CatapultHeaderFile(IUrl url)
         {
-            Regex pattern = new Regex(Formats[FormatOf(url)][0], RegexOptions.IgnoreCase);
+            Regex pattern = new Regex(mFormats[FormatOf(url)][0], RegexOptions.IgnoreCase);
             foreach (string line in File.ReadAllLines(url.ToUIString()))
             {
                 Match m = pattern.Match(line);
@@ -123,7 +123,7 @@ namespace TELTATRO.CatapultProjectKit
             }
             foreach (KeyValuePair<string, string> symbol in mSymbols)
             {
-                lines.Add(string.Format(Formats[format][1], symbol.Key, symbol.Value));
+                lines.Add(string.Format(mFormats[format][1], symbol.Key, symbol.Value));
             }
             Directory.CreateDirectory(Path.GetDirectoryName(target.ToUIString()));
             File.WriteAllLines(target.ToUIString(), lines);
