@@ -102,15 +102,17 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
         {
             if (c == mBrowse)
             {
-                FolderBrowserDialog fd = new FolderBrowserDialog();
-                fd.ShowNewFolderButton = true;
-                fd.Description = LocalizedStrings.Get(1, "Select a destination folder:");
-                if (fd.ShowDialog() == DialogResult.OK)
+                using (FolderBrowserDialog fd = new FolderBrowserDialog())
                 {
-                    mFolder.Text = fd.SelectedPath;
+                    fd.ShowNewFolderButton = true;
+                    fd.Description = LocalizedStrings.Get(1, "Select a destination folder:");
+                    if (fd.ShowDialog() == DialogResult.OK)
+                    {
+                        mFolder.Text = fd.SelectedPath;
+                        return true;
+                    }
                     return true;
                 }
-                return true;
             }
 
             return base.OnControlClicked(c);
@@ -323,8 +325,7 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
 
         protected bool SaveFile(CatapultHeaderFile file, IUrl target)
         {
-            // The overwrite answer decides whether to write; the check-out answer only matters for
-            // Cancel.
+            // The file is written only when both the overwrite and the check-out answers are Yes.
             DialogResult rc = DialogResult.Yes;
             rc = ConfirmOverwrite(target);
             if (rc == DialogResult.Cancel)
@@ -332,17 +333,18 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
                 return false;
             }
             // Asked even after No to overwrite, so a Cancel here still stops the export.
-            if (ConfirmCheckOut(target) == DialogResult.Cancel)
+            DialogResult checkOut = ConfirmCheckOut(target);
+            if (checkOut == DialogResult.Cancel)
             {
                 return false;
             }
-            if (rc == DialogResult.Yes)
+            if (rc == DialogResult.Yes && checkOut == DialogResult.Yes)
             {
                 file.ExportTo(target);
                 mOutFiles.Add(target.ToUrl());
                 return true;
             }
-            // A No skips this target but continues with the others.
+            // A No to either skips this target but continues with the others.
             return true;
         }
 

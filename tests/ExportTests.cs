@@ -152,6 +152,8 @@ namespace TELTATRO.CatapultHeaderFileExporterKit.Tests
             File.SetAttributes(InDir("out/a.inc"), FileAttributes.ReadOnly);
             Export("out");
             Answer("Yes");
+            Answer("No");
+            Answer("Yes");
             Answer("Cancel");
             InDialog(d => d.DialogResult = DialogResult.Cancel);
             Run(Project("a.h"), "a.h");
