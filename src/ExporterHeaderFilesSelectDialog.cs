@@ -262,7 +262,7 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
         {
             try
             {
-                return Export1(urls);
+                return ExportFiles(urls);
             }
             catch (Exception ex)
             {
@@ -274,7 +274,7 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
 
         private UrlList mOutFiles;
 
-        public bool Export1(UrlList urls)
+        public bool ExportFiles(UrlList urls)
         {
             Url folder = new Url(mFolder.Text);
 
