@@ -174,9 +174,9 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
                         // checked.
                         export = url.Equals(mStartUrl);
                     }
-                    DataGridViewRow r2 = AddRow(mTable, export, url.Name);
+                    DataGridViewRow row = AddRow(mTable, export, url.Name);
                     // The row keeps its Url in Tag, which export and UI update read back.
-                    r2.Tag = url;
+                    row.Tag = url;
                 }
             }
         }
@@ -326,8 +326,7 @@ namespace TELTATRO.CatapultHeaderFileExporterKit
         protected bool SaveFile(CatapultHeaderFile file, IUrl target)
         {
             // The file is written only when both the overwrite and the check-out answers are Yes.
-            DialogResult rc = DialogResult.Yes;
-            rc = ConfirmOverwrite(target);
+            DialogResult rc = ConfirmOverwrite(target);
             if (rc == DialogResult.Cancel)
             {
                 return false;
